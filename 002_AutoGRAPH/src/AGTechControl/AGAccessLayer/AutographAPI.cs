@@ -24,6 +24,14 @@ namespace AGTechControl.AGAccessLayer
 	        return TaskEx.Run(() => Initialize());
 	    }
 
+	    private static void Initialize()
+	    {
+	        _autoGraph = new AutoGRAPHAutomationClass();
+	        _autoGraph.OnReceiveOnlineData += _autoGraph_OnReceiveOnlineData;
+	        _autoGraph.OnCloseServer += _autoGraph_OnCloseServer;
+	        IsInitialize = true;
+	    }
+
 	    private static void _autoGraph_OnCloseServer()
 	    {
             IsInitialize = false;
