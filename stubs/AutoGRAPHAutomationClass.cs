@@ -30,12 +30,13 @@ namespace AutoGRAPH
         public string GroupAddress => GroupCars[0][1];
         public int GroupCarsNum => GroupCars.Length;
         public int CarIndex { get; set; }
-        public string CarModel => GroupCars[CarIndex - 1][2];
-        public string CarNumber => GroupCars[CarIndex - 1][3];
-        public int CarDevice => int.Parse(GroupCars[CarIndex - 1][4]);
-        public string CarLastTime => GroupCars[CarIndex - 1][5];
+        public string CarModel => Car[2];
+        public string CarNumber => Car[3];
+        public int CarDevice => int.Parse(Car[4]);
+        public string CarLastTime => Car[5];
 
         private string[][] GroupCars => _cars.Where(c => c[0] == GroupName).ToArray();
+        private string[] Car => GroupCars[CarIndex - 1];
 
         /// <summary>
         /// Stamps the device's car with the current time and reports it; an unknown device doesn't answer.

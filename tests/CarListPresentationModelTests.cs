@@ -123,7 +123,7 @@ namespace AGDataRequester.Tests
         [Fact]
         public async Task ClosedServerIsConnectedAgain()
         {
-            var model = await LoadAsync();
+            await LoadAsync();
             const string other = "Запад;west.local;УАЗ;С001;301;2026-12-03 09:00:00\n";
             Assert.Equal(5, (await ConnectAsync(other)).ItemCount);  // still the first server's data
 
