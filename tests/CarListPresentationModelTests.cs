@@ -90,6 +90,9 @@ namespace AGDataRequester.Tests
             Assert.True(cars[1].LastData >= before);
             Assert.Equal(new DateTime(2026, 12, 2, 11, 30, 0), cars[2].LastData);
             Assert.Equal("Опрос окончен.", _log.Last());
+
+            var unwatched = new CarListPresentationModel { Items = model.Items };  // no OnEnd handler
+            Assert.True(await unwatched.ReciveSelectedCarAsync());
         }
 
         [Fact]

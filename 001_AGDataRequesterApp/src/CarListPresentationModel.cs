@@ -96,7 +96,7 @@ namespace AGDataRequester.App
             }
             this.OnEventLog("Опрос окончен.");
             // OnEnd is raised only after every selected device was polled.
-            this.OnEnd(this, null);
+            this.OnEnd?.Invoke(this, null);
             return true;
 
         }
