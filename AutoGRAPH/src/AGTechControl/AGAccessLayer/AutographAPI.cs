@@ -114,9 +114,7 @@ namespace AGTechControl.AGAccessLayer
 	            _counterDelay++;
 	        }
 	        _counterDelay = 0;
-	        var lastData = GetLastTimeData(car);
-
-	        return lastData;
+	        return GetLastTimeData(car);
 	    }
 
 	    public static Task<List<Car>> GetCarDeviceListAsync()
